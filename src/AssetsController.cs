@@ -94,7 +94,7 @@ public class AssetsController :  MonoBehaviour {
     /// determine should Assets Controller download new files or load them from disk,
     /// if versions are the same we don't need to download cc, json or new version of scenes
     /// </summary>
-    public IEnumerator CheckAsset(bool loadAfterDownload, Enums.TypeOfFilesForDownload type, int levelNumber)
+    public IEnumerator CheckAsset(bool loadAfterDownload, Enums.TypeOfFilesForDownload type, int levelNumber = 0)
     {
         // Clearing this makes getAssetBundle return null until this request finishes. Each path
         // below sets it back to true directly or through a coroutine.
@@ -569,9 +569,9 @@ public class AssetsController :  MonoBehaviour {
         {
             if (AndroidNativeFunctions.GetDeviceInfo().SDK < 18)
             {
-                // Before SDK 18 only the int getters exist. The product is worked out in int
-                // before it is widened, so large sizes wrap around.
-                return System.Convert.ToInt64(stats.Call<int>("getBlockSize") * stats.Call<int>("getAvailableBlocks"));
+                // Before SDK 18 only the int getters exist. The block size is widened before the
+                // product, so sizes over 2 GB do not wrap around.
+                return System.Convert.ToInt64(stats.Call<int>("getBlockSize")) * stats.Call<int>("getAvailableBlocks");
             }
             return stats.Call<long>("getBlockSizeLong") * stats.Call<long>("getAvailableBlocksLong");
         }

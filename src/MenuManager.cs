@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MenuManager : MonoBehaviour {
+    public void ShowMenu(GameObject menu) {
+        menu.SetActive(true);
+    }
+}
