@@ -22,6 +22,9 @@ public static class Host {
         Application.dataPath = AppContext.BaseDirectory;
         Application.persistentDataPath = Path.Combine(saveFolder, "files");
         Application.temporaryCachePath = Path.Combine(saveFolder, "cache");
+        // The phone has the app's folders before it starts.
+        Directory.CreateDirectory(Application.persistentDataPath);
+        Directory.CreateDirectory(Application.temporaryCachePath);
         Player.sceneBuilder = Scenes.Build;
         SceneManager.LoadScene(Variables.menuSceneString);
         Wait(settleSeconds);
@@ -68,6 +71,14 @@ public static class Host {
         }
         Wait(settleSeconds);
         return result == null ? null : "-> " + result;
+    }
+
+    /// <summary>The player goes back to the menu from a finished level, then picks the level.</summary>
+    public static string PickLevel(string level) {
+        if (GameObject.Find("MenuController") == null) {
+            Click("HighScore", "LoadMenu");
+        }
+        return Click("MenuController", "StartLevel", level);
     }
 
     static object Convert(string value, Type type) {

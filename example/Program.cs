@@ -34,7 +34,7 @@ public static class Program {
             case "click" when words.Length >= 3:
                 return Host.Click(words[1], words[2], words.Skip(3).ToArray());
             case "level" when words.Length == 2:
-                return Host.Click("MenuController", "StartLevel", words[1]);
+                return Host.PickLevel(words[1]);
             case "wait" when words.Length == 2:
                 Host.Wait(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
                 return null;

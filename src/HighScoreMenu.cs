@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
@@ -13,5 +14,10 @@ public class HighScoreMenu : MonoBehaviour {
         finishHolder.SetActive(true);
         pointsText.text = GeneralSettings.points[GeneralSettings.currentLevel].ToString();
         coinsText.text = GeneralSettings.coins.ToString();
+    }
+
+    // Menu button.
+    public void LoadMenu() {
+        SceneManager.LoadScene(Variables.menuSceneString);
     }
 }
