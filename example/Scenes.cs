@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public static class Scenes {
 
     // Seconds of a time attack level.
-    public const int timeAttackSeconds = 30;
+    public static int timeAttackSeconds = 30;
     const int hiddenObjectsInScene = 12;
 
     /// <summary>The texts of the scenes built, for the host to print those on screen.</summary>

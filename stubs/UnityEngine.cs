@@ -304,7 +304,9 @@ namespace UnityEngine {
 
         /// <summary>The app is closed: PlayerPrefs are saved and every object, coroutine and bundle is gone.</summary>
         public static void Quit() {
-            PlayerPrefs.Save();
+            if (Application.persistentDataPath != null) {
+                PlayerPrefs.Save();
+            }
             foreach (GameObject go in objects.ToList()) {
                 Destroy(go);
             }
