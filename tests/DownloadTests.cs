@@ -24,7 +24,8 @@ public class DownloadTests : GameTest {
         WaitFor(() => File.Exists(Cached("link_and_ads_order2.json")));
 
         StartGame();
-        Host.Wait(1);
+        WaitFor(() => server.Requests("versions.txt") == 3);
+        Host.Wait(0.5f);
         Assert.Equal(1, server.Requests("link_and_ads_order2.json"));
 
         SetVersions("1211");

@@ -64,7 +64,7 @@ public class LevelTests : GameTest {
         Host.Tap(notListed);
         Assert.False(controller.combos.isCombo || controller.combos.combo3x);
 
-        Host.Tap(controller.item1text.text.Length > 0 ? controller.item1text.text : Text("Item2") + Text("Item3"));
+        Host.Tap(Text("Item1"));
         Assert.Equal("X1", Text("BingoMultiplier"));
         Assert.Equal(50000, controller.pointsSum);
     }

@@ -37,7 +37,7 @@ public class MenuAndAdsTests : GameTest {
     public void AdsOrderComesFromTheDownloadedJsonAndCycles() {
         StartServer();
         StartGame();
-        WaitFor(() => server.Requests("link_and_ads_order2.json") == 1);
+        WaitFor(() => PlayerPrefs.GetString("CurrentJsonVersion") == "1");
         Host.Wait(0.3f);
 
         for (int i = 0; i < 4; i++) {
@@ -53,7 +53,7 @@ public class MenuAndAdsTests : GameTest {
     [Fact]
     public void OfflineTheDefaultsStayAndEachCallReachesAndroid() {
         StartGame();
-        Host.Wait(5.5f);
+        Host.Wait(1);
         BannerAndInterstital ads = BannerAndInterstital.Instance;
         ads.ShowInterstitial();
         ads.ShowInterstitial();
