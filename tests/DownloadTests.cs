@@ -60,6 +60,7 @@ public class DownloadTests : GameTest {
         StartGame();
         Host.PickLevel("10");
         WaitFor(() => Shows("NoNet"));
+        Assert.Equal("Downloading 0%", Text("Loading"));
         WaitFor(() => Shows("MenuController"));
         Assert.False(File.Exists(Cached("Bundles/Level 6.unity3d")));
     }
