@@ -185,7 +185,14 @@ public class AssetsController :  MonoBehaviour {
             else if (typeOfAsset == Enums.TypeOfFilesForDownload.CROSSPROMO_AB)
             {
                 // load asset from disk or download if not on disk
-                LoadBundleFromDisk();
+                if (crosspromo_AB_loaded == false)
+                {
+                    LoadBundleFromDisk();
+                }
+                else
+                {
+                    checkingDone = true;
+                }
             }
             else
             {
@@ -353,6 +360,8 @@ public class AssetsController :  MonoBehaviour {
 
         if (www.error != null)
         {
+            www.Dispose();
+
             if (SceneManager.GetActiveScene().name.Equals(Variables.loadingSceneString))
             {
                 loadingController = GameObject.FindGameObjectWithTag(loadingControllerString).GetComponent<LoadingController>();
@@ -435,9 +444,8 @@ public class AssetsController :  MonoBehaviour {
         // wait one frame to prevent freze issue
         yield return null;
 
-        // If the promo bundle file is missing, the saved version is reset to "0" so the next check
-        // sees a mismatch and downloads again. It waits while checkingDone is true, so it only
-        // restarts after a new check has cleared it.
+        // If the promo bundle file is missing, the saved version is reset to "0" and the file is
+        // downloaded again; without the net the check ends with no bundle.
         if (typeOfAsset == Enums.TypeOfFilesForDownload.CROSSPROMO_AB && !(File.Exists(pathOnDisk)))
         {
             PlayerPrefs.SetString("CurrentCrossPromoVersion", "0");
@@ -445,16 +453,16 @@ public class AssetsController :  MonoBehaviour {
             while (GetCheckingDone()){
                 yield return null;
             }
-            StartCoroutine(CheckAsset(true, Enums.TypeOfFilesForDownload.CROSSPROMO_AB, 0));
+            StartCoroutine(DownloadAssetCrossPromo(true));
             yield break;
         }
 
 
         if (typeOfAsset == Enums.TypeOfFilesForDownload.SCENE)
         {
-            // The previous scene bundle is unloaded with its objects before a new one loads, since
-            // one bundle file cannot be loaded twice at once.
-            if (sceneBundleLoadRequest != null)
+            // The previous scene bundle, if it loaded, is unloaded with its objects before a new one
+            // loads, since one bundle file cannot be loaded twice at once.
+            if (sceneBundleLoadRequest != null && sceneBundleLoadRequest.assetBundle != null)
             {
                 sceneBundleLoadRequest.assetBundle.Unload(true);
             }
@@ -539,7 +547,10 @@ public class AssetsController :  MonoBehaviour {
     {
         if (sceneBundleLoadRequest != null)
         {
-            sceneBundleLoadRequest.assetBundle.Unload(true);
+            if (sceneBundleLoadRequest.assetBundle != null)
+            {
+                sceneBundleLoadRequest.assetBundle.Unload(true);
+            }
             sceneBundleLoadRequest = null;
             Resources.UnloadUnusedAssets();
             System.GC.Collect();

@@ -130,8 +130,8 @@ public class BannerAndInterstital : MonoBehaviour {
     void ParseJSONElements() {
         var N = JSON.Parse(json);
 
-        // A missing key gives Count 0, leaving an empty array that makes the next Show call throw
-        // on index 0.
+        // A missing key gives Count 0, leaving an empty array: ShowInterstitial then throws on index
+        // 0 (logged) and ShowVideo reports no video.
         interstitialOrderArray = new string[ N[INTERSTITIALSString].Count ];
 
         for (int i = 0, length = N[INTERSTITIALSString].Count; i < length; i++) {
@@ -191,7 +191,7 @@ public class BannerAndInterstital : MonoBehaviour {
         try {
             AndroidNativeFunctions.currentActivity.Call("runOnUiThread", new AndroidJavaRunnable(
             () => {
-                if(videoOrderArray != null) {
+                if(videoOrderArray != null && videoOrderArray.Length > 0) {
                     AndroidNativeFunctions.currentActivity.Call("StartShowVideo", videoOrderArray[numberOfVideosShown]);
                     if(numberOfVideosShown == videoOrderArray.Length - 1) {
                         numberOfVideosShown = 0;

@@ -12,10 +12,13 @@ public class ConsentPolicyForm : MonoBehaviour {
     public Lanredor.MenuScene.MenuController gameController;
     public GameObject policyHolder;
     public void OpenConsentPolicyForm() {
-        // Opening the form resets the choice to personalized, matching the Yes button that Start
-        // shows.
-        GeneralSettings.consentStatus = 2;
-        PlayerPrefs.SetInt(GeneralSettings.consentStatusString, GeneralSettings.consentStatus);
+        // Opening the form shows the stored choice; none made yet opens as personalized, matching the
+        // Yes button that Start shows.
+        if (GeneralSettings.consentStatus == 1) {
+            nonPersonalizedAds();
+        } else {
+            personalizedAds();
+        }
         policyHolder.SetActive(true);
     }
     void Start() {
@@ -50,7 +53,8 @@ public class ConsentPolicyForm : MonoBehaviour {
         }
     }
     /// <summary>
-    /// The Android host answers by calling SetEeaTrue or SetEeaFalse.
+    /// The Android host answers by calling SetEeaTrue or SetEeaFalse; if it can't be asked, menu
+    /// start goes on with the location unknown.
     /// </summary>
     public void EeaLocation() {
         Debug.Log("Uso u EeaLocation()");
@@ -62,6 +66,7 @@ public class ConsentPolicyForm : MonoBehaviour {
         } catch(Exception e) {
             Debug.Log("Error Contacting Android u saveConsentStatus!, e.Message: " + e.Message);
             Debug.Log("Error Contacting Android u saveConsentStatus!, e.StackTrace: " + e.StackTrace);
+            gameController.StartAwake();
         }
     }
     /// <summary>

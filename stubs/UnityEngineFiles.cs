@@ -1,6 +1,6 @@
 // Stand-in for Unity's files, saved settings and downloads (UnityEngine): Application paths,
 // PlayerPrefs kept in a file, WWW over HttpClient, AssetBundle and Resources. A bundle file here is
-// a placeholder text file with one sprite name a line.
+// a placeholder text file with one sprite name a line; an empty one is corrupt and fails to load.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -127,11 +127,15 @@ namespace UnityEngine {
                 Debug.LogError("Unable to open archive file: " + path);
                 return null;
             }
+            string[] names = File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
+            if (names.Length == 0) {
+                Debug.LogError("Failed to read data for the AssetBundle '" + path + "'.");
+                return null;
+            }
             if (!loadedFiles.Add(file)) {
                 Debug.LogError("The AssetBundle '" + path + "' can't be loaded because another AssetBundle with the same files is already loaded.");
                 return null;
             }
-            string[] names = File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
             return new AssetBundle { file = file, assetNames = names, name = Path.GetFileName(file) };
         }
 

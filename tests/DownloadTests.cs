@@ -93,6 +93,34 @@ public class DownloadTests : GameTest {
     }
 
     [Fact]
+    public void OfflineACrossPromoCheckEndsAndKeepsTheCachedBundle() {
+        StartGame();
+        AssetsController assets = AssetsController.Instance;
+        Host.Click("AssetsController", "CheckAsset", "true", "CROSSPROMO_AB", "0");
+        WaitFor(assets.GetCheckingDone);
+
+        File.Copy(Path.Combine(System.AppContext.BaseDirectory, "server", "cp.unity3d"), Cached("cp.unity3d"));
+        for (int i = 0; i < 2; i++) {
+            Host.Click("AssetsController", "CheckAsset", "true", "CROSSPROMO_AB", "0");
+            WaitFor(assets.GetCheckingDone);
+            Assert.Equal("cp.unity3d", assets.getAssetBundle()?.name);
+        }
+    }
+
+    [Fact]
+    public void AFailedSceneBundleLoadLetsTheNextLevelLoad() {
+        StartGame();
+        Directory.CreateDirectory(Cached("Bundles"));
+        File.WriteAllText(Cached("Bundles/Level 7.unity3d"), "");
+        File.Copy(Path.Combine(System.AppContext.BaseDirectory, "server", "Level 6.unity3d"), Cached("Bundles/Level 6.unity3d"));
+        Host.Click("AssetsController", "CheckAsset", "true", "SCENE", "7");
+        WaitFor(AssetsController.Instance.GetCheckingDone);
+
+        PlayLevel(10);
+        Assert.StartsWith("background_6", Pictures());
+    }
+
+    [Fact]
     public void FreeSpaceBeforeSdk18IsNotWrapped() {
         StartGame();
         long free = AssetsController.Instance.GetFreeSpace();

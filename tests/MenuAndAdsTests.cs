@@ -17,6 +17,11 @@ public class MenuAndAdsTests : GameTest {
         Assert.Equal("saveConsentStatus(1)", AndroidNativeFunctions.calls.Last());
         Assert.False(Shows("PolicyHolder"));
 
+        // Opened again, the form keeps the choice made.
+        Host.Click("ConsentPolicyForm", "OpenConsentPolicyForm");
+        Host.Click("ConsentPolicyForm", "CloseConsentPolicyForm");
+        Assert.Equal("saveConsentStatus(1)", AndroidNativeFunctions.calls.Last());
+
         // The next start asks nothing, keeps the choice and loads the ads.
         StartGame();
         Assert.DoesNotContain("isEeaLocation(5)", AndroidNativeFunctions.calls);
