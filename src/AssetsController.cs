@@ -19,7 +19,7 @@ public class AssetsController :  MonoBehaviour {
 
     #endregion
 
-    #region Varaibles
+    #region Variables
 
     static AssetBundle assetBundleVariable;
     static AssetsController _instance;
@@ -29,14 +29,14 @@ public class AssetsController :  MonoBehaviour {
 
     #endregion
 
-    #region Others classes
+    #region Other classes
 
     LoadingController loadingController;
     AssetBundleCreateRequest bundleLoadRequest;
 
     #endregion
 
-    #region Other varaibles
+    #region Other variables
 
     public AssetBundleCreateRequest sceneBundleLoadRequest;
 
@@ -77,7 +77,7 @@ public class AssetsController :  MonoBehaviour {
     #region Listener
 
     /// <summary>
-    /// Network check callback. DownloadAssetCrossPromo waits for networkCheckDone before going on.
+    /// Network check callback. DownloadAsset waits for networkCheckDone before going on.
     /// </summary>
     public void SetNetworkCheckDone(bool reachable)
     {
@@ -102,22 +102,22 @@ public class AssetsController :  MonoBehaviour {
         // '*' stays when no version came from the net; that case uses cached files where possible
         // instead of downloading.
         char versionNumberToCompare = '*';
-        string stringForComparation = string.Empty;
+        string currentVersionKey = string.Empty;
         typeOfAsset = type;
 
         // wait for the versions file
-        float secondsToParse = 4;
+        float secondsToWait = 4;
         downloadingProgress = 0;
         // Waits up to about 4 seconds of frame time for the versions file, then goes on even if it
         // has not arrived.
         while (!GeneralSettings.versionsFileDownloaded)
         {
-            if (secondsToParse > 0)
+            if (secondsToWait > 0)
             {
-                secondsToParse -= Time.deltaTime;
+                secondsToWait -= Time.deltaTime;
                 yield return null;
             }
-            else if ((secondsToParse <= 0))
+            else if (secondsToWait <= 0)
             {
                 break;
             }
@@ -127,19 +127,19 @@ public class AssetsController :  MonoBehaviour {
         {
             case Enums.TypeOfFilesForDownload.CROSSPROMO_AB:
                 versionNumberToCompare = GeneralSettings.crossPromoVersionFromNet;
-                stringForComparation = "CurrentCrossPromoVersion";
+                currentVersionKey = "CurrentCrossPromoVersion";
                 url = GeneralSettings.assetBundleCrossPromo;
                 pathOnDisk = Application.temporaryCachePath + "/cp.unity3d";
                 break;
             case Enums.TypeOfFilesForDownload.ADS_JSON:
                 versionNumberToCompare = GeneralSettings.jsonVersionFromNet;
-                stringForComparation = "CurrentJsonVersion";
+                currentVersionKey = "CurrentJsonVersion";
                 url = GeneralSettings.linkAndAdsOrderJsonURL;
                 pathOnDisk = Application.temporaryCachePath + "/link_and_ads_order2.json";
                 break;
             case Enums.TypeOfFilesForDownload.SCENE:
                 versionNumberToCompare = GeneralSettings.scenesVersionFromNet;
-                stringForComparation = "CurrentScenesVersion";
+                currentVersionKey = "CurrentScenesVersion";
                 url = GeneralSettings.levelDownloadURL + levelNumber + ".unity3d";
 
                 if (!Directory.Exists(Application.temporaryCachePath + "/Bundles"))
@@ -153,7 +153,7 @@ public class AssetsController :  MonoBehaviour {
                 break;
             case Enums.TypeOfFilesForDownload.CROSSPROMO_JSON:
                 versionNumberToCompare = GeneralSettings.crossPromoJSONVersionFromNet;
-                stringForComparation = "CurrentCrossPromoJSONVersion";
+                currentVersionKey = "CurrentCrossPromoJSONVersion";
                 url = GeneralSettings.crossPromoJsonURL;
                 pathOnDisk = Application.temporaryCachePath + "/cross_promotion_hidden_objects.json";
                 break;
@@ -179,7 +179,7 @@ public class AssetsController :  MonoBehaviour {
                 }
                 else
                 {
-                    StartCoroutine(DownloadAssetCrossPromo(loadAfterDownload));
+                    StartCoroutine(DownloadAsset(loadAfterDownload));
                 }
             }
             else if (typeOfAsset == Enums.TypeOfFilesForDownload.CROSSPROMO_AB)
@@ -199,7 +199,7 @@ public class AssetsController :  MonoBehaviour {
                 checkingDone = true;
             }
         }
-        else if (versionNumberToCompare == PlayerPrefs.GetString(stringForComparation, "0")[0])
+        else if (versionNumberToCompare == PlayerPrefs.GetString(currentVersionKey, "0")[0])
         {
             // check if we have all scenes downloaded
             if (typeOfAsset == Enums.TypeOfFilesForDownload.SCENE)
@@ -217,7 +217,7 @@ public class AssetsController :  MonoBehaviour {
                 }
                 else
                 {
-                    StartCoroutine(DownloadAssetCrossPromo(loadAfterDownload));
+                    StartCoroutine(DownloadAsset(loadAfterDownload));
                 }
             }
             else if (typeOfAsset == Enums.TypeOfFilesForDownload.CROSSPROMO_AB)
@@ -246,11 +246,11 @@ public class AssetsController :  MonoBehaviour {
                 // deleted before this level is downloaded.
                 DeleteAllScenesFromDisk();
             }
-            StartCoroutine(DownloadAssetCrossPromo(loadAfterDownload));
+            StartCoroutine(DownloadAsset(loadAfterDownload));
         }
     }
 
-    public IEnumerator DownloadAssetCrossPromo(bool loadAfterDownload)
+    public IEnumerator DownloadAsset(bool loadAfterDownload)
     {
         if (typeOfAsset == Enums.TypeOfFilesForDownload.SCENE)
         {
@@ -434,14 +434,14 @@ public class AssetsController :  MonoBehaviour {
 
     public void LoadBundleFromDisk()
     {
-        StartCoroutine(LoadBundleFromDiskCoroutinue());
+        StartCoroutine(LoadBundleFromDiskCoroutine());
     }
 
-    public IEnumerator LoadBundleFromDiskCoroutinue()
+    public IEnumerator LoadBundleFromDiskCoroutine()
     {
         downloadingProgress = 1;
 
-        // wait one frame to prevent freze issue
+        // wait one frame to prevent freeze issue
         yield return null;
 
         // If the promo bundle file is missing, the saved version is reset to "0" and the file is
@@ -453,7 +453,7 @@ public class AssetsController :  MonoBehaviour {
             while (GetCheckingDone()){
                 yield return null;
             }
-            StartCoroutine(DownloadAssetCrossPromo(true));
+            StartCoroutine(DownloadAsset(true));
             yield break;
         }
 
@@ -588,7 +588,7 @@ public class AssetsController :  MonoBehaviour {
         }
     }
 
-    public bool CheckIfCrosspromoCashed()
+    public bool CheckIfCrosspromoCached()
     {
         if(File.Exists(Application.temporaryCachePath + "/cp.unity3d"))
         {
