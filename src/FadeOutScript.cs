@@ -10,11 +10,11 @@ using System;
 /// "EffectsHolder" child once alpha drops low.
 /// </summary>
 public class FadeOutScript : MonoBehaviour {
-    bool faden = false;
+    bool fading = false;
     float fadeSpeed = 2f;
 
     public void StartFadeOut() {
-        faden = true;
+        fading = true;
 
         StartCoroutine(FadeOut());
     }
@@ -24,7 +24,7 @@ public class FadeOutScript : MonoBehaviour {
         Component[] components = transform.GetComponentsInChildren<Component>();
 
         // The loop ends when any single renderer reaches 0.02 alpha, not when all do.
-        while(faden) {
+        while(fading) {
             yield return null;
             //ako je uključen FadeOut
 
@@ -38,7 +38,7 @@ public class FadeOutScript : MonoBehaviour {
                     FadeOutMeshRenderer(comp);
 
                 if(comp is SkinnedMeshRenderer)
-                    FadeOuSkintMeshRenderer(comp);
+                    FadeOutSkinnedMeshRenderer(comp);
             }
         }
     }
@@ -59,7 +59,7 @@ public class FadeOutScript : MonoBehaviour {
             // The lerp only approaches 0, so alpha is forced to 0 below 0.02 to finish the fade.
             if(matColor.a <= 0.02f) {
                 spriteToFadeOut.material.color = new Color(matColor.r, matColor.g, matColor.b, 0);
-                faden = false;
+                fading = false;
             }
         } else {
             Color alfaColor = spriteToFadeOut.color;
@@ -70,7 +70,7 @@ public class FadeOutScript : MonoBehaviour {
 
             if(alfaColor.a <= 0.02f) {
                 spriteToFadeOut.color = new Color(alfaColor.r, alfaColor.g, alfaColor.b, 0);
-                faden = false;
+                fading = false;
             }
         }
     }
@@ -84,7 +84,7 @@ public class FadeOutScript : MonoBehaviour {
             DisableParticles();
         if(spriteColor.a <= 0.02f) {
             spriteMeshToFadeOut.color = new Color(spriteColor.r, spriteColor.g, spriteColor.b, 0);
-            faden = false;
+            fading = false;
         }
     }
 
@@ -99,11 +99,11 @@ public class FadeOutScript : MonoBehaviour {
 
         if(matColor.a <= 0.02f) {
             meshToFadeOut.material.color = new Color(matColor.r, matColor.g, matColor.b, 0);
-            faden = false;
+            fading = false;
         }
     }
 
-    void FadeOuSkintMeshRenderer(Component c) {
+    void FadeOutSkinnedMeshRenderer(Component c) {
         SkinnedMeshRenderer skinMeshToFadeOut = c.GetComponent<SkinnedMeshRenderer>();
 
         Color matColor = skinMeshToFadeOut.material.color;
@@ -114,7 +114,7 @@ public class FadeOutScript : MonoBehaviour {
 
         if(matColor.a <= 0.02f) {
             skinMeshToFadeOut.material.color = new Color(matColor.r, matColor.g, matColor.b, 0);
-            faden = false;
+            fading = false;
         }
     }
 
