@@ -88,34 +88,34 @@ public class BannerAndInterstital : MonoBehaviour {
 
         } else {
 
-            while (!AssetsController.Instance.GetComponent<AssetsController>().GetCheckingDone()) {
+            while (!AssetsController.Instance.GetCheckingDone()) {
                 yield return null;
             }
 
-            StartCoroutine(AssetsController.Instance.GetComponent<AssetsController>().CheckAsset(false, Enums.TypeOfFilesForDownload.ADS_JSON));
+            StartCoroutine(AssetsController.Instance.CheckAsset(false, Enums.TypeOfFilesForDownload.ADS_JSON));
 
-            while (!AssetsController.Instance.GetComponent<AssetsController>().GetCheckingDone()) {
+            while (!AssetsController.Instance.GetCheckingDone()) {
                 yield return null;
             }
 
-            json = AssetsController.Instance.GetComponent<AssetsController>().GetJSONFileAsString(Enums.TypeOfFilesForDownload.ADS_JSON);
+            json = AssetsController.Instance.GetJSONFileAsString(Enums.TypeOfFilesForDownload.ADS_JSON);
 
             // On a failed read the stored version is reset to "0" and the check runs once more; a
             // second "false" leaves the default order arrays in place.
             if(json == "false") {
                 PlayerPrefs.SetString("CurrentJsonVersion", "0");
 
-                while(!AssetsController.Instance.GetComponent<AssetsController>().GetCheckingDone()) {
+                while(!AssetsController.Instance.GetCheckingDone()) {
                     yield return null;
                 }
 
-                StartCoroutine(AssetsController.Instance.GetComponent<AssetsController>().CheckAsset(false, Enums.TypeOfFilesForDownload.ADS_JSON));
+                StartCoroutine(AssetsController.Instance.CheckAsset(false, Enums.TypeOfFilesForDownload.ADS_JSON));
 
-                while(!AssetsController.Instance.GetComponent<AssetsController>().GetCheckingDone()) {
+                while(!AssetsController.Instance.GetCheckingDone()) {
                     yield return null;
                 }
 
-                json = AssetsController.Instance.GetComponent<AssetsController>().GetJSONFileAsString(Enums.TypeOfFilesForDownload.ADS_JSON);
+                json = AssetsController.Instance.GetJSONFileAsString(Enums.TypeOfFilesForDownload.ADS_JSON);
             }
         }
         if (json != "false") {
