@@ -87,7 +87,7 @@ public class LevelXGameXBaseClass : MonoBehaviour
             if (GeneralSettings.keysToNotRepeat.Count != 0)
             {
                 // remove or clear the previous words
-                if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == 1)
+                if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == (int)Enums.NumberOfGames.GAME_ONE)
                 {
                     for (int i = GeneralSettings.keysToNotRepeat.Count - 1; i >= 0; i--)
                     {
@@ -108,7 +108,7 @@ public class LevelXGameXBaseClass : MonoBehaviour
             if (GeneralSettings.keysToRepeat.Count != 0)
             {
                 // remove or clear the previous words
-                if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == 1)
+                if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == (int)Enums.NumberOfGames.GAME_ONE)
                 {
                     for (int i = GeneralSettings.keysToRepeat.Count - 1; i >= 0; i--)
                     {
@@ -125,7 +125,7 @@ public class LevelXGameXBaseClass : MonoBehaviour
             }
 
             // keep only as many hidden objects as this game needs
-            if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == 1)
+            if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == (int)Enums.NumberOfGames.GAME_ONE)
             {
                 // Game 1 keeps four fresh words. In later games with two repeated words the fresh
                 // count is two less than the total (game 2: 4 fresh + 2 repeated = 6).
@@ -134,7 +134,7 @@ public class LevelXGameXBaseClass : MonoBehaviour
                     keys.RemoveAt(i);
                 }
             }
-            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == 2)
+            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == (int)Enums.NumberOfGames.GAME_TWO)
             {
                 // A repeated-list count other than 0 or 2 matches no branch and trims nothing, so
                 // every shuffled key stays.
@@ -153,7 +153,7 @@ public class LevelXGameXBaseClass : MonoBehaviour
                     }
                 }
             }
-            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == 3)
+            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == (int)Enums.NumberOfGames.GAME_THREE)
             {
                 if (GeneralSettings.keysToRepeat.Count == 2)
                 {
@@ -170,7 +170,7 @@ public class LevelXGameXBaseClass : MonoBehaviour
                     }
                 }
             }
-            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == 4)
+            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == (int)Enums.NumberOfGames.GAME_FOUR)
             {
                 if (GeneralSettings.keysToRepeat.Count == 2)
                 {
@@ -187,7 +187,7 @@ public class LevelXGameXBaseClass : MonoBehaviour
                     }
                 }
             }
-            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == 5)
+            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == (int)Enums.NumberOfGames.GAME_FIVE)
             {
                 if (GeneralSettings.keysToRepeat.Count == 2)
                 {
@@ -210,7 +210,7 @@ public class LevelXGameXBaseClass : MonoBehaviour
                     GeneralSettings.keysToNotRepeat.Clear();
                 }
             }
-            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == 6)
+            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == (int)Enums.NumberOfGames.GAME_SIX)
             {
                 if (GeneralSettings.keysToRepeat.Count == 2)
                 {
@@ -328,46 +328,46 @@ public class LevelXGameXBaseClass : MonoBehaviour
     {
         if (GeneralSettings.currentLevel % 2 == 0 && !Variables.testLanguagesStatic)
         {
-            if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == 1)
+            if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == (int)Enums.NumberOfGames.GAME_ONE)
             {
                 // Win targets match the counts from StartGame: 4, 6, 8, 10, 12, and 12 again for
                 // game 6, where the trim limit also stays at 10 or 12.
-                if (gameController.numberOfHiddenObjects == 4)
+                if (gameController.numberOfHiddenObjects == (int)Enums.NumberOfHiddenObjectsInGame.HO_GAME_ONE)
                 {
                     SetWinParameters();
                 }
             }
-            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == 2)
+            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == (int)Enums.NumberOfGames.GAME_TWO)
             {
-                if (gameController.numberOfHiddenObjects == 6)
+                if (gameController.numberOfHiddenObjects == (int)Enums.NumberOfHiddenObjectsInGame.HO_GAME_TWO)
                 {
                     SetWinParameters();
                 }
             }
-            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == 3)
+            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == (int)Enums.NumberOfGames.GAME_THREE)
             {
-                if (gameController.numberOfHiddenObjects == 8)
+                if (gameController.numberOfHiddenObjects == (int)Enums.NumberOfHiddenObjectsInGame.HO_GAME_THREE)
                 {
                     SetWinParameters();
                 }
             }
-            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == 4)
+            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == (int)Enums.NumberOfGames.GAME_FOUR)
             {
-                if (gameController.numberOfHiddenObjects == 10)
+                if (gameController.numberOfHiddenObjects == (int)Enums.NumberOfHiddenObjectsInGame.HO_GAME_FOUR)
                 {
                     SetWinParameters();
                 }
             }
-            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == 5)
+            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == (int)Enums.NumberOfGames.GAME_FIVE)
             {
-                if (gameController.numberOfHiddenObjects == 12)
+                if (gameController.numberOfHiddenObjects == (int)Enums.NumberOfHiddenObjectsInGame.HO_GAME_FIVE)
                 {
                     SetWinParameters();
                 }
             }
-            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == 6)
+            else if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] == (int)Enums.NumberOfGames.GAME_SIX)
             {
-                if (gameController.numberOfHiddenObjects == 12)
+                if (gameController.numberOfHiddenObjects == (int)Enums.NumberOfHiddenObjectsInGame.HO_GAME_SIX)
                 {
                     SetWinParameters();
                 }
@@ -380,7 +380,7 @@ public class LevelXGameXBaseClass : MonoBehaviour
             if (!GeneralSettings.isTimeAttack && !Variables.testLanguagesStatic)
                 return;
 
-            if (!Variables.testLanguagesStatic && GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] != 1)
+            if (!Variables.testLanguagesStatic && GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] != (int)Enums.NumberOfGames.GAME_ONE)
                 return;
 
             // Time attack ends either when the timer reaches zero or when every object in the
@@ -400,7 +400,7 @@ public class LevelXGameXBaseClass : MonoBehaviour
         Variables.startGame = false;
 
         // unlock next game 
-        if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] < 6)
+        if (GeneralSettings.gameNumberInLevel[GeneralSettings.currentLevel] < (int)Enums.NumberOfGames.GAME_SIX)
         {
             if (GeneralSettings.currentLevel % 2 == 0)
             {
@@ -416,7 +416,7 @@ public class LevelXGameXBaseClass : MonoBehaviour
         PlayerPrefs.SetInt(GeneralSettings.pointsInLevelString + (GeneralSettings.currentLevel + 1), GeneralSettings.points[GeneralSettings.currentLevel]);
 
         GeneralSettings.coins += GeneralSettings.coinsAddedOnEndOfLevel;
-        PlayerPrefs.SetInt("coins", GeneralSettings.coins);
+        PlayerPrefs.SetInt(GeneralSettings.coinsString, GeneralSettings.coins);
 
         PlayerPrefs.Save();
 
